@@ -1,0 +1,8 @@
+namespace Quanotra.Pain.Converter
+{
+    internal enum FileType
+    {
+        Dta,
+        Opae
+    }
+}

@@ -1,0 +1,8 @@
+namespace Quanotra.Pain.Converter
+{
+    internal enum Language
+    {
+        French = 0,
+        German = 1,
+    }
+}
