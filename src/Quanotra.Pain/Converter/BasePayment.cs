@@ -64,13 +64,13 @@ namespace Quanotra.Pain.Converter
             switch (chargeBearerString.ToLowerInvariant())
             {
                 case "debtor":
-                    return RestrictedChargeBearer.ChargesOnDebtorAccount;
+                    return RestrictedChargeBearer.DebtorBearsAllTransactionCharges;
 
                 case "creditor":
-                    return RestrictedChargeBearer.ChargesOnCreditorAccount;
+                    return RestrictedChargeBearer.CreditorBearsAllTransactionCharges;
 
                 case "shared":
-                    return RestrictedChargeBearer.ChargesShared;
+                    return RestrictedChargeBearer.ChargesAreSharedBetweenDebtorAndCreditor;
 
                 default:
                     return this.GetRestrictedChargeBearer();

@@ -276,11 +276,11 @@ namespace Quanotra.Pain.Converter.DtaToPain
             switch (Dta836Part.Charges)
             {
                 case "0":
-                    return RestrictedChargeBearer.Sender;
+                    return RestrictedChargeBearer.DebtorBearsAllTransactionCharges;
                 case "1":
-                    return RestrictedChargeBearer.Shared;
+                    return RestrictedChargeBearer.CreditorBearsAllTransactionCharges;
                 case "2":
-                    return RestrictedChargeBearer.Receiver;
+                    return RestrictedChargeBearer.ChargesAreSharedBetweenDebtorAndCreditor;
                 default:
                     throw new System.NotImplementedException();
             }

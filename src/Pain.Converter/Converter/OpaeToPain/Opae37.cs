@@ -132,11 +132,11 @@ namespace Quanotra.Pain.Converter.OpaeToPain
             switch (this.Opae37Part.Charges)
             {
                 case "OUR":
-                    return RestrictedChargeBearer.DebtorAgent;
+                    return RestrictedChargeBearer.DebtorBearsAllTransactionCharges;
                 case "BEN":
-                    return RestrictedChargeBearer.CreditorAgent;
+                    return RestrictedChargeBearer.CreditorBearsAllTransactionCharges;
                 default:
-                    return RestrictedChargeBearer.Shared;
+                    return RestrictedChargeBearer.ChargesAreSharedBetweenDebtorAndCreditor;
             }
         }
 

@@ -176,6 +176,12 @@ namespace Quanotra.Pain.Converter.OpaeToPain
 			return Builder.GetSwissFrancAmount(amount,currency);
 		}
 
+		//not used
+		protected override RestrictedChargeBearer GetRestrictedChargeBearer()
+		{
+			throw new NotImplementedException();
+		}
+
 
 		private readonly Opae22Part opae22Part;
 	}
