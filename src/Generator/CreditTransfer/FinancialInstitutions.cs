@@ -56,8 +56,9 @@ namespace Quanotra.Pain.Generator.CreditTransfer
         protected FinancialInstitution(ExtendedSwiftString1To35 bankCode, BankCodeType bankCodeType, ExtendedSwiftString1To70 name, Address address)
             : this(name, address, null)
         {
-            this.bankCode = bankCode.ThrowIfNull(nameof(bankCode));
-            this.bankCodeType = bankCodeType;
+            var derived = bankCodeType == null ? DeriveBankCodeType(bankCode.ThrowIfNull(nameof(bankCode)).Value) : null;
+            this.bankCode = derived?.Item2 ?? bankCode.ThrowIfNull(nameof(bankCode));
+            this.bankCodeType = bankCodeType ?? derived?.Item1;
         }
 
         /// <summary>
@@ -111,7 +112,7 @@ namespace Quanotra.Pain.Generator.CreditTransfer
 
             if (postalAccount != null)
             {
-                writer.WriteElementPath(postalAccount.Number.Value, "Othr", "Id");
+                postalAccount.WriteXml(writer);
             }
 
             writer.WriteEndElement();
@@ -164,8 +165,7 @@ namespace Quanotra.Pain.Generator.CreditTransfer
         /// An institution with a national bank code; without a clearing system, the code's own "//XX" prefix names it.
         /// </summary>
         public InternationalFinancialInstitution(ExtendedSwiftString1To70 name, Address address, ExtendedSwiftString1To35 bankCode, BankCodeType bankCodeType)
-            : base(bankCodeType != null ? bankCode : DeriveBankCodeType(bankCode.ThrowIfNull(nameof(bankCode)).Value).Item2,
-                  bankCodeType ?? DeriveBankCodeType(bankCode.Value).Item1, name, address)
+            : base(bankCode, bankCodeType, name, address)
         {
         }
     }
