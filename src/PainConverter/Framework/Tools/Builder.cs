@@ -324,7 +324,7 @@ namespace Quanotra.Pain.Converter.Tools
         {
             var pfiban = new Quanotra.Tools.IBAN4NetStandard.IbanBuilder()
                 .AccountNumber(postalAccount)
-                .BankCode("9000")
+                .BankCode("09000")
                 .CountryCode(Quanotra.Tools.IBAN4NetStandard.CountryCode.GetCountryCode("CH"))
                 .Build();
 
