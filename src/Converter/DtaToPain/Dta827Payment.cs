@@ -41,7 +41,7 @@ namespace Quanotra.Pain.Converter.DtaToPain
                 decimal amount = 0.0M;
                 try
                 {
-                    amount = ((Amount)GetAmount()).Value.Value;
+                    amount = GetAmount().Value.Value;
                 }
                 catch (Exception)
                 {
@@ -114,7 +114,7 @@ namespace Quanotra.Pain.Converter.DtaToPain
             var transactionId = this.DtaHeaderPart.BillId;
             var debtor = GetDebtor();
             var creditor = GetCreditor();
-            var creditorAccount = (DomesticAccount)GetCreditorAccountForPostalPayment();
+            var creditorAccount = GetCreditorAccountForPostalPayment();
             var creditorFinancialInstitution = GetCreditorFinancialInstitutionAsPostFinance();
             var communication = GetCommunication();
             return new DomesticPayment(
@@ -133,12 +133,12 @@ namespace Quanotra.Pain.Converter.DtaToPain
 
         private Debtor GetDebtor()
         {
-            var creditorAddress = this.Dta827Part.OrderingPartyAddress.First();
-            var creditorAccount = this.Dta827Part.AccountToBeDebited;
+            var debtorAddress = this.Dta827Part.OrderingPartyAddress.First();
+            var debtorAccount = this.Dta827Part.AccountToBeDebited;
 
             var bankClearingNumber = this.DtaHeaderPart.OrderingPartyBankClearingNumber;
 
-            return Builder.GetDebtor(creditorAddress, creditorAccount, bankClearingNumber);
+            return Builder.GetDebtor(debtorAddress, debtorAccount, bankClearingNumber);
         }
 
         private Creditor GetCreditor()

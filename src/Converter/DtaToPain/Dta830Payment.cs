@@ -58,7 +58,7 @@ namespace Quanotra.Pain.Converter.DtaToPain
             {
                 return GetDomesticEuroPayment();
             }
-            return GetdomesticForeignCurrencyPayment();
+            return GetDomesticForeignCurrencyPayment();
         }
 
         private bool IsEuroPayment()
@@ -81,7 +81,7 @@ namespace Quanotra.Pain.Converter.DtaToPain
                 creditor: creditor,
                 creditorAccount: creditorAccount,
                 creditorFinancialInstitution: creditorFinancialInstitution,
-                amount: (SwissFrancOrEuroAmount)GetEuroAmount(),
+                amount: GetEuroAmount(),
                 endToEndIdentification: GetEndToEndIdentification(),
                 requestedExecutionDate: GetRequestedExecutionDate(),
                 communication: communication,
@@ -89,7 +89,7 @@ namespace Quanotra.Pain.Converter.DtaToPain
                 );
         }
 
-        private DomesticForeignCurrencyPayment GetdomesticForeignCurrencyPayment()
+        private DomesticForeignCurrencyPayment GetDomesticForeignCurrencyPayment()
         {
             var transactionId = this.DtaHeaderPart.BillId;
             var debtor = GetDebtor();
@@ -139,12 +139,12 @@ namespace Quanotra.Pain.Converter.DtaToPain
 
         private Debtor GetDebtor()
         {
-            var creditorAddress = this.Dta830Part.OrderingPartyAddress.First();
-            var creditorAccount = this.Dta830Part.AccountToBeDebited;
+            var debtorAddress = this.Dta830Part.OrderingPartyAddress.First();
+            var debtorAccount = this.Dta830Part.AccountToBeDebited;
 
             var bankClearingNumber = this.DtaHeaderPart.OrderingPartyBankClearingNumber;
 
-            return Builder.GetDebtor(creditorAddress, creditorAccount, bankClearingNumber);
+            return Builder.GetDebtor(debtorAddress, debtorAccount, bankClearingNumber);
         }
 
         private Creditor GetCreditor()
@@ -235,9 +235,9 @@ namespace Quanotra.Pain.Converter.DtaToPain
 
         private DomesticFinancialInstitution GetCreditorDomesticFinancialInstitution()
         {
-            bool IsBicCode = this.Dta830Part.BeneficiaryInstitutionType == "A";
+            bool isBicCode = this.Dta830Part.BeneficiaryInstitutionType == "A";
             bool hasClearingNumber = !this.Dta830Part.BeneficiaryInstitutionNumber.IsNullOrWhiteSpace();
-            if (IsBicCode)
+            if (isBicCode)
             {
                 return Builder.GetDomesticFinancialInstitutionBic(this.Dta830Part.BeneficiaryInstitutionData.First());
             }
@@ -252,9 +252,9 @@ namespace Quanotra.Pain.Converter.DtaToPain
 
         private DomesticForeignCurrencyFinancialInstitution GetCreditorDomesticForeignCurrencyFinancialInstitution()
         {
-            bool IsBicCode = this.Dta830Part.BeneficiaryInstitutionType == "A";
+            bool isBicCode = this.Dta830Part.BeneficiaryInstitutionType == "A";
             string bicCode = this.GetValidatedBic();
-            if (IsBicCode && bicCode != null)
+            if (isBicCode && bicCode != null)
             {
                 return Builder.GetDomesticForeignCurrencyFinancialInstitution(bicCode);
             }
@@ -275,7 +275,6 @@ namespace Quanotra.Pain.Converter.DtaToPain
             if (this.Dta830Part.BeneficiaryInstitutionType == "A")
             {
                 var bicCode = this.Dta830Part.BeneficiaryInstitutionData.First();
-                var clearingNumber = this.Dta830Part.BeneficiaryInstitutionNumber;
                 return Builder.GetInternationalFinancialInstitution(bicCode);
             }
             else

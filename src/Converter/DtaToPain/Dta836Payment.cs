@@ -94,7 +94,7 @@ namespace Quanotra.Pain.Converter.DtaToPain
             string billId = this.DtaHeaderPart.BillId;
             Debtor debtor = GetDebtor();
             Creditor creditor = GetCreditor();
-            DomesticAccount creditorAccount = (DomesticAccount)GetCreditorAccount();
+            DomesticAccount creditorAccount = GetCreditorAccount();
             DomesticFinancialInstitution creditorDomesticFinancialInstitution = GetCreditorDomesticFinancialInstitution();
             Communication communication = GetCommunication();
 
@@ -106,7 +106,7 @@ namespace Quanotra.Pain.Converter.DtaToPain
             string billId = this.DtaHeaderPart.BillId;
             Debtor debtor = GetDebtor();
             Creditor creditor = GetCreditor();
-            DomesticAccount creditorAccount = (DomesticAccount)GetCreditorAccount();
+            DomesticAccount creditorAccount = GetCreditorAccount();
             DomesticForeignCurrencyFinancialInstitution creditorDomesticForeignCurrencyFinancialInstitution = GetCreditorDomesticForeignCurrencyFinancialInstitution();
             Communication communication = GetCommunication();
 
@@ -120,7 +120,7 @@ namespace Quanotra.Pain.Converter.DtaToPain
             string billId = this.DtaHeaderPart.BillId;
             Debtor debtor = GetDebtor();
             Creditor creditor = GetCreditor();
-            InternationalAccount creditorAccount = (InternationalAccount)GetCreditorAccount();
+            InternationalAccount creditorAccount = GetCreditorAccount();
             InternationalFinancialInstitution creditorInternationalFinancialInstitution = GetCreditorInternationalFinancialInstitution();
             Communication communication = GetCommunication();
 
@@ -133,9 +133,9 @@ namespace Quanotra.Pain.Converter.DtaToPain
         {
             string address = Dta836Part.OrderingPartyAddress.First();
             string iban = Dta836Part.AccountToBeDebited;
-            string domesticFinancialInstitution = DtaHeaderPart.OrderingPartyBankClearingNumber;
+            string bankClearingNumber = DtaHeaderPart.OrderingPartyBankClearingNumber;
 
-            return Builder.GetDebtor(address, iban, domesticFinancialInstitution);
+            return Builder.GetDebtor(address, iban, bankClearingNumber);
         }
 
         private Creditor GetCreditor()

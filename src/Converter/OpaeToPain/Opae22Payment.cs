@@ -90,7 +90,7 @@ namespace Quanotra.Pain.Converter.OpaeToPain
 			string billId = Header.BillId;
 			Debtor debtor = GetDebtor();
 			Creditor creditor = GetCreditor();
-			DomesticAccount creditorAccount = (DomesticAccount)GetCreditorAccountForPostalPayment();
+			DomesticAccount creditorAccount = GetCreditorAccountForPostalPayment();
 			DomesticFinancialInstitution creditorFinancialInstitution = GetCreditorFinancialInstitutionAsPostFinance();
 			Communication communication = GetCommunication();
 

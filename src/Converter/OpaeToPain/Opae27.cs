@@ -76,16 +76,16 @@ namespace Quanotra.Pain.Converter.OpaeToPain
             }
             catch (Exception e)
             {
-                decimal m = 0.1m;
+                decimal amount = 0.0M;
                 try
                 {
-                    m = GetAmount().Value.Value;
+                    amount = GetAmount().Value.Value;
                 }
                 catch (Exception)
                 {
                     throw e;
                 }
-                throw new Exception($"Error in payment  amount {m}", e);
+                throw new Exception($"Error in payment  amount {amount}", e);
             }
         }
 

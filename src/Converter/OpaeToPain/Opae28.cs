@@ -69,18 +69,18 @@ namespace Quanotra.Pain.Converter.OpaeToPain
         var creditor = GetCreditor();
         var isrAccount = GetIsrAccount();
         var referenceNumber = GetIsrReferenceNumber();
-        SwiftString1To35 endToEndidentification = GetEndToEndIdentification();
+        SwiftString1To35 endToEndIdentification = GetEndToEndIdentification();
        
         return new IsrPayment(paymentId, debtor, isrAccount, referenceNumber,
-          GetAmount(), endToEndidentification, GetRequestedExecutionDate(), creditor, GetPaymentPurpose());
+          GetAmount(), endToEndIdentification, GetRequestedExecutionDate(), creditor, GetPaymentPurpose());
       }
       catch (Exception e)
       {
-        decimal m = 0.1m;
-        string ib = "";
+        decimal amount = 0.0M;
+        string account = "";
         try
         {
-          m = GetAmount().Value.Value;
+          amount = GetAmount().Value.Value;
         }
         catch (Exception)
         {
@@ -88,13 +88,13 @@ namespace Quanotra.Pain.Converter.OpaeToPain
         }
         try
         {
-          ib = ((Quanotra.Pain.Generator.Tools.RestrictedString)((NumberAccount)GetIsrAccount()).Number).Value;
+          account = GetIsrAccount().Number.Value;
         }
         catch (Exception)
         {
-          throw new Exception($"Error in payment  amount {m}", e);
+          throw new Exception($"Error in payment  amount {amount}", e);
         }
-        throw new Exception($"Error in payment for {ib} with amount {m}", e);
+        throw new Exception($"Error in payment for {account} with amount {amount}", e);
       }
     }
 

@@ -113,7 +113,7 @@ namespace Quanotra.Pain.Converter.OpaeToPain
         
         private static IEnumerable<string> GetStrings(FileInfo file)
         {
-            using (StreamReader reader = new StreamReader(file.FullName, Encoding.GetEncoding(28591)))
+            using (StreamReader reader = new StreamReader(file.FullName, Encoding.Latin1))
             {
                 string line;
 

@@ -35,14 +35,14 @@ namespace Quanotra.Pain.Converter.Tools
         {
             address.ThrowIfNull(nameof(address));
 
-            var address_ = address.ToList();
+            var addressLines = address.ToList();
 
-            if (address_.Any(l => l == null))
+            if (addressLines.Any(l => l == null))
             {
                 throw new ArgumentException("Invalid address");
             }
 
-            if (address_.Count < 1 || address_.Count > 3)
+            if (addressLines.Count < 1 || addressLines.Count > 3)
             {
                 throw new ArgumentException("Invalid address");
             }
@@ -50,26 +50,26 @@ namespace Quanotra.Pain.Converter.Tools
             string street;
             string town;
 
-            switch (address_.Count)
+            switch (addressLines.Count)
             {
                 case 1:
-                    street = address_[0];
+                    street = addressLines[0];
                     town = null;
                     break;
                 case 2:
-                    street = address_[0];
-                    town = address_[1];
+                    street = addressLines[0];
+                    town = addressLines[1];
                     break;
                 case 3:
-                    if (address_[2] == country)
+                    if (addressLines[2] == country)
                     {
-                        street = address_[0];
-                        town = address_[1];
+                        street = addressLines[0];
+                        town = addressLines[1];
                     }
                     else
                     {
-                        street = address_[0] + " " + address_[1];
-                        town = address_[2];
+                        street = addressLines[0] + " " + addressLines[1];
+                        town = addressLines[2];
                     }
 
                     break;
@@ -279,12 +279,12 @@ namespace Quanotra.Pain.Converter.Tools
         /// Gets the creditor.
         /// </summary>
         /// <param name="name">The name.</param>
-        /// <param name="creditor">The address.</param>
+        /// <param name="address">The address.</param>
         /// <param name="country">Expected country code</param>
         /// <returns></returns>
-        public static Creditor GetCreditor(string name, IEnumerable<string> creditor, string country)
+        public static Creditor GetCreditor(string name, IEnumerable<string> address, string country)
         {
-            return new Creditor(GetName(name), GetAddress(creditor, country));
+            return new Creditor(GetName(name), GetAddress(address, country));
 
         }
         public static Creditor GetCreditor(string name, string postcode, string townName, string country)
@@ -322,13 +322,13 @@ namespace Quanotra.Pain.Converter.Tools
         /// <returns></returns>
         public static Debtor GetPostalDebtor(string name, string postalAccount)
         {
-            var pfiban = new Quanotra.Tools.IBAN4NetStandard.IbanBuilder()
+            var postFinanceIban = new Quanotra.Tools.IBAN4NetStandard.IbanBuilder()
                 .AccountNumber(postalAccount)
                 .BankCode("09000")
                 .CountryCode(Quanotra.Tools.IBAN4NetStandard.CountryCode.GetCountryCode("CH"))
                 .Build();
 
-            return new Debtor(GetName(name), GetDomesticAccount(pfiban.Value), GetPostFinancialInstitution());
+            return new Debtor(GetName(name), GetDomesticAccount(postFinanceIban.Value), GetPostFinancialInstitution());
         }
 
         /// <summary>
@@ -465,9 +465,7 @@ namespace Quanotra.Pain.Converter.Tools
         public static InternationalFinancialInstitution GetInternationalFinancialInstitution(string bankCode,
             string name, IEnumerable<string> address, string country)
         {
-            var extedendedBankCode = GetBankCode(bankCode);
-
-            return new InternationalFinancialInstitution(GetName(name), GetAddress(address, country), extedendedBankCode, (BankCodeType) null);
+            return new InternationalFinancialInstitution(GetName(name), GetAddress(address, country), GetBankCode(bankCode), null);
         }
 
         /// <summary>
