@@ -12,7 +12,7 @@ using Quanotra.Pain.Generator.CreditTransfer;
 namespace Quanotra.Pain.Converter
 {
     /// <summary>
-    /// The start:
+    /// The command line:
     /// PainConverter LANGUAGE TYPE INPUT OUTPUT MESSAGE-ID SENDER-NAME SOFTWARE-NAME SOFTWARE-VERSION [--salary] [ADDITIONAL-ARGUMENTS-FILE]
     /// </summary>
     internal static class Program
