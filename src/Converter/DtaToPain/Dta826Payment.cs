@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.ExceptionServices;
 
 using Quanotra.Common.Support.Extensions;
 using Quanotra.Pain.Converter.Tools;
@@ -42,7 +43,7 @@ namespace Quanotra.Pain.Converter.DtaToPain
             {
                 decimal paymentAmount = 0.0M;
                 string number = "";
-                try { paymentAmount = GetAmount().Value.Value;  } catch(Exception) { throw e; }
+                try { paymentAmount = GetAmount().Value.Value;  } catch(Exception) { ExceptionDispatchInfo.Throw(e); }
                 try { number = GetIsrAccount().Number.Value;  } catch (Exception) { throw new Exception($"Error in payment  amount {paymentAmount}", e); }
                 throw new Exception($"Error in payment for {number} with amount {paymentAmount}", e);
             }

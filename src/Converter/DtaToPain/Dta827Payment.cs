@@ -4,6 +4,7 @@ using Quanotra.Pain.Generator.CreditTransfer;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.ExceptionServices;
 
 namespace Quanotra.Pain.Converter.DtaToPain
 {
@@ -45,7 +46,7 @@ namespace Quanotra.Pain.Converter.DtaToPain
                 }
                 catch (Exception)
                 {
-                    throw exception;
+                    ExceptionDispatchInfo.Throw(exception);
                 }
                 
                 throw new Exception($"Error in payment  amount {amount}", exception);

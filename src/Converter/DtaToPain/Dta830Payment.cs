@@ -4,6 +4,7 @@ using Quanotra.Pain.Generator.CreditTransfer;
 using System;
 using System.Diagnostics;
 using System.Linq;
+using System.Runtime.ExceptionServices;
 using System.Text.RegularExpressions;
 
 namespace Quanotra.Pain.Converter.DtaToPain
@@ -40,7 +41,7 @@ namespace Quanotra.Pain.Converter.DtaToPain
                 }
                 catch (Exception)
                 {
-                    throw exception;
+                    ExceptionDispatchInfo.Throw(exception);
                 }
                 
                 throw new Exception($"Error in payment  amount {amount}", exception);

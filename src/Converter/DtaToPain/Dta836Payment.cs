@@ -1,5 +1,6 @@
 using System.Diagnostics;
 using System.Linq;
+using System.Runtime.ExceptionServices;
 using Quanotra.Common.Support.Extensions;
 using Quanotra.Pain.Converter.Tools;
 using Quanotra.Pain.Generator.CreditTransfer;
@@ -46,7 +47,7 @@ namespace Quanotra.Pain.Converter.DtaToPain
                 }
                 catch (System.Exception)
                 {
-                    throw e;
+                    ExceptionDispatchInfo.Throw(e);
                 }
                 try
                 {

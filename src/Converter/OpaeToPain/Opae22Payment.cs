@@ -4,6 +4,7 @@ using Quanotra.Pain.Converter.Tools;
 
 using System;
 using System.Linq;
+using System.Runtime.ExceptionServices;
 
 namespace Quanotra.Pain.Converter.OpaeToPain
 {
@@ -44,7 +45,7 @@ namespace Quanotra.Pain.Converter.OpaeToPain
 				}
 				catch (Exception)
 				{
-					throw e;
+					ExceptionDispatchInfo.Throw(e);
 				}
 
 				try

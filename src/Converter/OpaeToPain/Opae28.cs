@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
+using System.Runtime.ExceptionServices;
 using Quanotra.Common.Support.Extensions;
 using Quanotra.Pain.Converter.Tools;
 using Quanotra.Pain.Generator.CreditTransfer;
@@ -84,7 +85,7 @@ namespace Quanotra.Pain.Converter.OpaeToPain
         }
         catch (Exception)
         {
-          throw e;
+          ExceptionDispatchInfo.Throw(e);
         }
         try
         {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
+using System.Runtime.ExceptionServices;
 using Quanotra.Common.Support.Extensions;
 using Quanotra.Pain.Converter.Tools;
 using Quanotra.Pain.Generator.CreditTransfer;
@@ -79,7 +80,7 @@ namespace Quanotra.Pain.Converter.OpaeToPain
             }
             catch (Exception)
             {
-                throw e;
+                ExceptionDispatchInfo.Throw(e);
             }
             throw new Exception($"Error in payment  amount {amount}", e);
         }
